@@ -53,15 +53,17 @@ namespace MapGeneration
                 {
                     if (line.Equals("#room"))
                     {
-                        // Starting a new room clears the buffer, but "#end" and blank lines do
-                        // not, so a room that follows one without a "#room" line also carries the
-                        // previous room's lines.
                         building = string.Empty;
                     }
                     else if (line?.Trim().Equals(string.Empty) == true ||
                         line?.Equals("#end") == true)
                     {
-                        rooms.Add(Room.CreateFromString(building));
+                        // A separator that follows another collected nothing and adds no room.
+                        if (building.Trim().Equals(string.Empty) == false)
+                        {
+                            rooms.Add(Room.CreateFromString(building));
+                        }
+                        building = string.Empty;
                     }
                     else
                     {
@@ -69,9 +71,8 @@ namespace MapGeneration
                     }
                 }
 
-                // This only adds a room when the leftover buffer is blank, so trailing text after
-                // the last separator is not turned into a room.
-                if (building?.Trim().Equals(string.Empty) == true)
+                // Text after the last separator is the last room.
+                if (building?.Trim().Equals(string.Empty) == false)
                 {
                     rooms.Add(Room.CreateFromString(building));
                 }
