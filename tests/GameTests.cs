@@ -16,14 +16,16 @@ public class GameTests
     class FaultyScreen : GameScreen
     {
         public string Message;
+        public bool FailInDraw;
 
         public override void Update(GameTime gameTime, bool otherScreenHasFocus)
         {
-            throw new InvalidOperationException(Message);
+            if (!FailInDraw) { throw new InvalidOperationException(Message); }
         }
 
         public override void Draw(GameTime gameTime)
         {
+            if (FailInDraw) { throw new InvalidOperationException(Message); }
         }
     }
 
@@ -33,6 +35,11 @@ public class GameTests
         var game = new global::ZomGame.ZomGame();
         game.RunOneFrame();
         return game;
+    }
+
+    static CrashScreen CrashScreenOf(global::ZomGame.ZomGame game)
+    {
+        return (CrashScreen)typeof(global::ZomGame.ZomGame).GetField("crashScreen", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(game);
     }
 
     static Type[] ScreenTypes()
@@ -80,7 +87,7 @@ public class GameTests
     public void UpdateFaultShowsTheCrashScreen()
     {
         using var game = StartGame();
-        var crashScreen = (CrashScreen)typeof(global::ZomGame.ZomGame).GetField("crashScreen", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(game);
+        CrashScreen crashScreen = CrashScreenOf(game);
         string longTrace = string.Join("\n", Enumerable.Repeat(new string('x', 300), 100));
         ScreenManager.Instance.AddScreen(new FaultyScreen { Message = longTrace }, null);
 
@@ -96,5 +103,16 @@ public class GameTests
         string[] visible = ((string)typeof(CrashScreen).GetField("visibleCallstack", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(crashScreen)).Split('\n');
         Assert.InRange(visible.Length, 10, 99);
         Assert.InRange(visible[0].Length, 50, 299);
+    }
+
+    [Fact]
+    public void DrawFaultUpdatesTheCrashTextWithoutCrashing()
+    {
+        using var game = StartGame();
+        ScreenManager.Instance.AddScreen(new FaultyScreen { Message = "bad draw", FailInDraw = true }, null);
+
+        game.RunOneFrame();
+        Assert.False(global::ZomGame.ZomGame.handledException);
+        Assert.StartsWith("bad draw\n", CrashScreenOf(game).Callstack);
     }
 }
