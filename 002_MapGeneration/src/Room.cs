@@ -65,8 +65,7 @@ namespace MapGeneration
         }
 
         /// <summary>
-        /// Includes diagonals. The bounds exclude the last column and row, so those cells are never
-        /// returned.
+        /// Includes diagonals.
         /// </summary>
         public List<Cell> GetAllCellNeighbours(Cell cell)
         {
@@ -81,7 +80,7 @@ namespace MapGeneration
                     int nx = cp.X + xOff;
                     int ny = cp.Y + yOff;
 
-                    if(nx >= 0 && nx < width-1 && ny >= 0 && ny < height-1)
+                    if(nx >= 0 && nx < width && ny >= 0 && ny < height)
                     {
                         if (xOff == 0 && yOff == 0)
                         {
@@ -213,8 +212,6 @@ namespace MapGeneration
                     case '\n':
                         tempCells.Add(new List<Cell>());
                         rows++;
-                        // The last row is not followed by a '\n', so its length is left out of the
-                        // width; if it is the longest row, filling the grid will go out of range.
                         width = Math.Max(width, widthCount);
                         widthCount = 0;
                         continue;
@@ -229,6 +226,9 @@ namespace MapGeneration
 
                 widthCount++;
             }
+
+            // The last row is not followed by a '\n'
+            width = Math.Max(width, widthCount);
 
             Room r = new Room(width, rows+1);
 
