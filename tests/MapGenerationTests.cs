@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using MapGeneration;
 using Xunit;
 
@@ -28,6 +29,9 @@ public class MapGenerationTests
         // Rooms parted by blank lines only; the last needs no separator after it.
         string plain = Load("rooms-plain.txt", "WWW\nW.W\nWWW\n\n\nWWWW\nW..W\nWWWW").PrintRoomsList();
         Assert.Equal("Rooms: \n\nWWW\nW.W\nWWW\n   \n\nWWWW\nW..W\nWWWW\n    \n", plain);
+
+        // The last row counts towards the width, also when no newline follows it.
+        Assert.Equal("WW \nW.W\n", Room.CreateFromString("WW\nW.W").Print());
     }
 
     [Fact]
@@ -57,6 +61,21 @@ public class MapGenerationTests
         Assert.False(generator.GenerateMap(30, 12, 1, out string map));
         Assert.Equal(2, map.Count(c => c == '.'));
         Assert.Contains("WXXW", map);
+    }
+
+    [Fact]
+    public void LargeRoomIsVerifiedOnASmallStack()
+    {
+        const int size = 60;
+        string wall = new string('W', size) + "\n";
+        string floor = "W" + new string('.', size - 2) + "W\n";
+        IMapGenerator generator = Load("rooms-large.txt", "#room\n" + wall + string.Concat(Enumerable.Repeat(floor, size - 2)) + wall + "#end\n");
+
+        bool connected = false;
+        Thread thread = new Thread(() => connected = generator.GenerateMap(size + 3, size + 5, 1, out _), 256 * 1024);
+        thread.Start();
+        thread.Join();
+        Assert.True(connected);
     }
 
     [Fact]

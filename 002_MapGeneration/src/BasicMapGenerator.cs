@@ -517,8 +517,12 @@ namespace MapGeneration
             Console.Out.WriteLine("There are {0} traversable tiles", traversableCells.Count);
             List<Cell> visitedCells = new List<Cell>();
 
-            Cell startPoint = traversableCells[0];
-            VisitCell(startPoint, visitedCells);
+            // With no rooms placed there is nothing to reach.
+            if (traversableCells.Count > 0)
+            {
+                Cell startPoint = traversableCells[0];
+                VisitCell(startPoint, visitedCells);
+            }
 
             Console.Out.WriteLine("Able to visit {0} tiles", visitedCells.Count);
 
@@ -554,23 +558,29 @@ namespace MapGeneration
         }
 
         /// <summary>
-        /// Recursive depth-first search; a long corridor can recurse very deeply. Contains on a
-        /// List makes the search quadratic in the number of tiles.
+        /// Depth-first search on a stack of its own, so a large map cannot overflow the call stack.
+        /// Contains on a List makes the search quadratic in the number of tiles.
         /// </summary>
         protected void VisitCell(Cell currentCell, List<Cell> visitedCells)
         {
+            Stack<Cell> toVisit = new Stack<Cell>();
+            toVisit.Push(currentCell);
             visitedCells.Add(currentCell);
 
-            List<Cell> neighbours = map.GetTraversableCellNeighbours(currentCell);
-
-            foreach (Cell neighbour in neighbours)
+            while (toVisit.Count > 0)
             {
-                if (neighbour.CellType == TileType.Floor ||
-                    neighbour.CellType == TileType.Door)
+                List<Cell> neighbours = map.GetTraversableCellNeighbours(toVisit.Pop());
+
+                foreach (Cell neighbour in neighbours)
                 {
-                    if (!visitedCells.Contains(neighbour))
+                    if (neighbour.CellType == TileType.Floor ||
+                        neighbour.CellType == TileType.Door)
                     {
-                        VisitCell(neighbour, visitedCells);
+                        if (!visitedCells.Contains(neighbour))
+                        {
+                            visitedCells.Add(neighbour);
+                            toVisit.Push(neighbour);
+                        }
                     }
                 }
             }
