@@ -188,8 +188,6 @@ namespace Tweaker
 		
 		private void AddTweakablesFromType(Type type)
 		{
-			var typeName = type.Name;
-			
 			BindingFlags bindingFlags =
 				BindingFlags.Public |
 				BindingFlags.NonPublic |
@@ -215,7 +213,6 @@ namespace Tweaker
 					attributes = fieldInfo.GetCustomAttributes(typeof(TweakBool), false);
 					foreach (Attribute a in attributes)
 					{
-						TweakBool attribute = (TweakBool)a;
 						Tweakable tweakable = new TweakableBool(fieldInfo.ReflectedType + "." + fieldInfo.Name, fieldInfo, (bool)fieldInfo.GetValue(null));
 						Tweakables.Add(tweakable);
 					}
@@ -249,7 +246,6 @@ namespace Tweaker
 					attributes = propertyInfo.GetCustomAttributes(typeof(TweakBool), false);
 					foreach (Attribute a in attributes)
 					{
-						TweakBool attribute = (TweakBool)a;
 						Tweakable tweakable = new TweakableBool(propertyInfo.ReflectedType + "." + propertyInfo.Name, propertyInfo, (bool)propertyInfo.GetValue(null, null));
 						Tweakables.Add(tweakable);
 					}
@@ -274,11 +270,9 @@ namespace Tweaker
 		
 		public void Debug_ListAll()
 		{
-			int c = 0;
 			foreach (Tweakable t in Tweakables)
 			{
 				Console.Out.WriteLine(t.Name + ": " + t.GetValue() + " [default: " + t.GetDefaultValue() + ", min: " + t.GetMinValue() + ", max: " + t.GetMaxValue() + "]");
-				c += 1;
 			}
 		}
 	}
