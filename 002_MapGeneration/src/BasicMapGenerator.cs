@@ -401,18 +401,18 @@ namespace MapGeneration
         protected int PlaceRoomRow(int startingY)
         {
             List<Room> usedRooms = new List<Room>();
-            int currentRoomWidth = map.Width;
+            int freeRowWidth = map.Width;
             
             int maxHeight = 0; // Find out what the max height of all the rooms we used are
 
             // Pad height just a little
-            List<Room> possibleRooms = GetRoomsWithRestrictions(currentRoomWidth - 3, map.Height - startingY - VERTICAL_WIGGLE_ROOM);
+            List<Room> possibleRooms = GetRoomsWithRestrictions(freeRowWidth - 3, map.Height - startingY - VERTICAL_WIGGLE_ROOM);
 
             int indexPicked;
             Room pickedRoom;
 
             // As long as there's enough space to fit another room, add a room
-            while (currentRoomWidth > 0 && possibleRooms.Count > 0)
+            while (freeRowWidth > 0 && possibleRooms.Count > 0)
             {
                 // Pick a random room
                 indexPicked = rand.Next(0, possibleRooms.Count);
@@ -421,16 +421,16 @@ namespace MapGeneration
                 usedRooms.Add(pickedRoom);
 
                 // Remove the width of the room from our free space
-                currentRoomWidth = currentRoomWidth - pickedRoom.Width - 3;
+                freeRowWidth = freeRowWidth - pickedRoom.Width - 3;
                 // A room's height plus the wiggle is the vertical space its row needs.
                 maxHeight = Math.Max(maxHeight, pickedRoom.Height + VERTICAL_WIGGLE_ROOM);
                 // Find out which rooms now fit in the remaining space
-                possibleRooms = GetRoomsWithRestrictions(currentRoomWidth - 3, map.Height - startingY - VERTICAL_WIGGLE_ROOM);
+                possibleRooms = GetRoomsWithRestrictions(freeRowWidth - 3, map.Height - startingY - VERTICAL_WIGGLE_ROOM);
             }
 
             // Spare space for corridors!
             int currentX = 0;
-            int room_height = startingY;
+            int rowBottom = startingY;
 
             // Place all the rooms!
             foreach (Room r in usedRooms)
@@ -443,19 +443,19 @@ namespace MapGeneration
                 PlaceRoomAtPoint(r, roomPoint);
 
                 // Select a random space between rooms
-                int randomSpace = rand.Next(0, currentRoomWidth);
+                int randomSpace = rand.Next(0, freeRowWidth);
 
                 // Remove this space from the free space allocated to the row
-                currentRoomWidth -= randomSpace;
+                freeRowWidth -= randomSpace;
                 // Move across the map
                 currentX += r.Width + 3 + randomSpace;
 
                 // This ignores roomY, so the returned height can be less than the true bottom of a
                 // room that was offset downward.
-                room_height = Math.Max(room_height, startingY + r.Height);
+                rowBottom = Math.Max(rowBottom, startingY + r.Height);
             }
 
-            return room_height;
+            return rowBottom;
         }
 
         protected void PlaceRoomAtPoint(Room room, Point point)
